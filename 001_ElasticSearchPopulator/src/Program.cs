@@ -111,7 +111,7 @@ namespace ElasticSearchPopulator
 							//If its a framerate database, then we need to map to corresponding budget database
 							
 							
-							if (globalvariables.g_RunFormat + "data" == globalvariables.g_CurProject + "_frameratedata")
+							if (globalvariables.g_databaseIndex == globalvariables.g_CurProject + "_frameratedata")
 							{
 								Console.WriteLine("Mapping corresponding Budget Database");
 								globalvariables.g_databaseIndex = globalvariables.g_CurProject + "_budgetdata";
