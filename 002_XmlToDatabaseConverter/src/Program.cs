@@ -220,7 +220,7 @@ namespace XmlToDatabaseConverter
 
 					if (filename.EndsWith(".xml"))
                     {
-						if (!XmlParser.getGraphicsMode(filename).Equals(globalvariables.g_graphicsMode,
+						if (!filename.ToLower().EndsWith("performancebudgets.xml") && !XmlParser.getGraphicsMode(filename).Equals(globalvariables.g_graphicsMode,
 							StringComparison.CurrentCultureIgnoreCase))
 						{
 							Console.Error.WriteLine("[ERROR] Supplied graphics mode ({0}) does not match mode ({1}) found in {2}",
