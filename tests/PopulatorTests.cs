@@ -209,7 +209,7 @@ namespace Tests
 			string output = Ui("map", "", "query nosuch", "", "populate maps other", "", "count nosuch framerate", "", "qdelete maps", "");
 			Assert.Contains("You did not enter which index you wish to map", output);
 			Assert.Contains("Could not find a index called nosuch", output);
-			Assert.Contains("Could not find a type called maps", output);
+			Assert.Contains("Could not find a type called other", output);
 			Assert.Contains("Could not find a type called nosuch", output);
 			Assert.Contains("You did not enter which index and type you wish to qdelete", output);
 			Assert.Equal(6, output.Split(new[] { "Please enter option" }, StringSplitOptions.None).Length - 1);

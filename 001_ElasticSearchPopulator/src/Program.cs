@@ -318,7 +318,7 @@ namespace ElasticSearchPopulator
 						}
 						else
 						{
-							Console.WriteLine("Could not find a type called {0} please note types are case sensitive", commands[1]);
+							Console.WriteLine("Could not find a type called {0} please note types are case sensitive", commands[2]);
 						}
 					}
 				}
