@@ -143,12 +143,8 @@ namespace ElasticSearchStandIn
 			}
 			if (path.Length == 2 && method == "POST" && (!last.StartsWith("_") || last == "_doc"))
 			{
-				if (!indices.ContainsKey(name))
-				{
-					indices[name] = new Index();
-				}
 				Doc doc = new Doc { type = last, id = (nextId++).ToString(), source = json };
-				OpenIndex(name).docs.Add(doc);
+				Writable(name).docs.Add(doc);
 				status = 201;
 				return Describe(name, doc, "result", "created");
 			}
@@ -192,6 +188,16 @@ namespace ElasticSearchStandIn
 				throw new EsError(400, "index_closed_exception", "closed index [" + name + "]");
 			}
 			return index;
+		}
+
+		// An index to write to, made when it is missing, as a write makes it in Elasticsearch.
+		static Index Writable(string name)
+		{
+			if (!indices.ContainsKey(name))
+			{
+				indices[name] = new Index();
+			}
+			return OpenIndex(name);
 		}
 
 		static JObject Describe(string index, Doc doc, string field, JToken value)
@@ -291,12 +297,7 @@ namespace ElasticSearchStandIn
 		static JObject Reindex(JObject json)
 		{
 			Index source = OpenIndex((string)json["source"]["index"]);
-			string destination = (string)json["dest"]["index"];
-			if (!indices.ContainsKey(destination))
-			{
-				indices[destination] = new Index();
-			}
-			Index dest = OpenIndex(destination);
+			Index dest = Writable((string)json["dest"]["index"]);
 			List<Doc> copied = source.docs.Where(d => Matches(d.source, json["source"]["query"])).ToList();
 			foreach (Doc doc in copied)
 			{
