@@ -57,7 +57,22 @@ namespace Tests
 
 		public string StandInLog
 		{
-			get { lock (standInLog) return standInLog.ToString(); }
+			get
+			{
+				// The stand-in logs in order, so once this request's line is read every earlier one is.
+				string mark = "mark-" + Guid.NewGuid().ToString("N");
+				Send("GET", mark);
+				for (int wait = 0; wait < 200 && !Logged(mark); wait++)
+				{
+					Thread.Sleep(50);
+				}
+				lock (standInLog) return standInLog.ToString();
+			}
+		}
+
+		bool Logged(string text)
+		{
+			lock (standInLog) return standInLog.ToString().Contains(text);
 		}
 
 		/// <summary>
@@ -70,7 +85,8 @@ namespace Tests
 			var error = process.StandardError.ReadToEndAsync();
 			process.StandardInput.Write(input);
 			process.StandardInput.Close();
-			Assert.True(process.WaitForExit(60000), tool + " did not finish");
+			// Mono here now and then takes tens of seconds to end a process, so the wait is long.
+			Assert.True(process.WaitForExit(300000), tool + " did not finish");
 			string printed = output.Result + error.Result;
 			Assert.True(process.ExitCode == exitCode, "exit code " + process.ExitCode + ":\n" + printed);
 			return printed;
