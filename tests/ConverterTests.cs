@@ -62,7 +62,8 @@ namespace Tests
 		public void ParsingRoundsKeepsLabelledTimingsAndFallsBackToPs4()
 		{
 			es.RemoveAfterwards(BuildShare + "v1.3");
-			es.Run("-version 1.3 -data " + Path.Combine(Harness.Bin, "data", "rules") + " -budget " + budget + " -format framerate");
+			// The folder as a Windows shell hands on "folder\", ending in a backslash and a quote.
+			es.Run("-version 1.3 -data '" + Path.Combine(Harness.Bin, "data", "rules") + "\\\"' -budget " + budget + " -format framerate");
 
 			JToken doc = es.Hits("gta5_frameratedata").Single()["_source"];
 			Assert.Equal("ps4", (string)doc["platform"]);
@@ -81,6 +82,11 @@ namespace Tests
 			Assert.Contains("does not exist", es.Run("-version 1.2 -data " + results + "-missing -budget " + budget, exitCode: 1));
 			Assert.Contains("does not match mode", es.Run("-version 1.2 -data " + results + " -budget " + budget + " -format framerate -mode performance", exitCode: 1));
 			Assert.DoesNotContain("gta5_frameratedata", es.Indices());
+
+			// With no -format the version record takes no other argument as its format.
+			es.RemoveAfterwards(BuildShare + "v1.2");
+			es.Run("-version 1.2 -data " + results + " -budget " + budget);
+			Assert.Contains("gta5_versionmaster", es.Indices());
 		}
 	}
 }

@@ -206,13 +206,15 @@ namespace Tests
 		public void WrongInputPrintsItsMessageAndTheScreenComesBack()
 		{
 			es.Send("PUT", "maps", "{}");
-			string output = Ui("map", "", "query nosuch", "", "populate maps other", "", "count nosuch framerate", "", "qdelete maps", "");
+			string output = Ui("map", "", "query nosuch", "", "populate maps other", "", "count nosuch framerate", "", "qdelete maps", "", "reindex", "", "iddelete maps framerate", "");
 			Assert.Contains("You did not enter which index you wish to map", output);
 			Assert.Contains("Could not find a index called nosuch", output);
 			Assert.Contains("Could not find a type called other", output);
 			Assert.Contains("Could not find a type called nosuch", output);
 			Assert.Contains("You did not enter which index and type you wish to qdelete", output);
-			Assert.Equal(6, output.Split(new[] { "Please enter option" }, StringSplitOptions.None).Length - 1);
+			Assert.Contains("You did not enter which index and type you wish to reindex", output);
+			Assert.Contains("You did not enter which index, type and id you wish to iddelete", output);
+			Assert.Equal(8, output.Split(new[] { "Please enter option" }, StringSplitOptions.None).Length - 1);
 		}
 	}
 }

@@ -370,15 +370,29 @@ namespace ElasticSearchPopulator
 				}
 				else if (commandLine.ToLower().StartsWith("reindex"))
 				{
-					globalvariables.g_databaseIndex = commands[1];
-					globalvariables.g_databaseType = commands[2];
-					reindexViaSearch(es);
+					if (commands.Length != 3)
+					{
+						Console.WriteLine("You did not enter which index and type you wish to {0}", commands[0]);
+					}
+					else
+					{
+						globalvariables.g_databaseIndex = commands[1];
+						globalvariables.g_databaseType = commands[2];
+						reindexViaSearch(es);
+					}
 				}
 				else if (commandLine.ToLower().StartsWith("iddelete"))
 				{
-					globalvariables.g_databaseIndex = commands[1];
-					globalvariables.g_databaseType = commands[2];
-					es.deleteEntry(commands[3]);
+					if (commands.Length != 4)
+					{
+						Console.WriteLine("You did not enter which index, type and id you wish to {0}", commands[0]);
+					}
+					else
+					{
+						globalvariables.g_databaseIndex = commands[1];
+						globalvariables.g_databaseType = commands[2];
+						es.deleteEntry(commands[3]);
+					}
 				}
 
 
@@ -889,7 +903,7 @@ namespace ElasticSearchPopulator
 		static List<KeyValuePair<string, List<string>>> getDatabaseMeta(ElasticSearch es)
 		{
 			//This command will produce a list of all indexes in elastic search which exist
-			List<string> indexes = es.getPage(globalvariables.g_serverHost + "_cat/indices?v&h=index").Split('\n').Where(x => !string.IsNullOrWhiteSpace(x)).ToList();
+			List<string> indexes = es.getPage(globalvariables.g_serverHost + "_cat/indices?h=index").Split('\n').Where(x => !string.IsNullOrWhiteSpace(x)).ToList();
 
 
 			//Now we need to check each of these indexes, for each index, we retrieve _type field of all in the index, then we'll return this as a string with each index
@@ -925,7 +939,7 @@ namespace ElasticSearchPopulator
 		static IEnumerable<string> getDatabaseIndices(ElasticSearch es)
 		{
 			//This command will produce a list of all indexes in elastic search which exist
-			return es.getPage(globalvariables.g_serverHost + "_cat/indices?v&h=index").Split('\n').Where(x => !string.IsNullOrWhiteSpace(x)).ToList();
+			return es.getPage(globalvariables.g_serverHost + "_cat/indices?h=index").Split('\n').Where(x => !string.IsNullOrWhiteSpace(x)).ToList();
 		}
 
 

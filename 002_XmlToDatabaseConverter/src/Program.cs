@@ -50,7 +50,7 @@ namespace XmlToDatabaseConverter
 						string foldername = args[Array.IndexOf(args, "-data") + 1].TrimEnd(new[] { '\\', '"' });
 						if (Directory.Exists(foldername))
 						{
-							globalvariables.g_localDataLocation = args[Array.IndexOf(args, "-data") + 1];
+							globalvariables.g_localDataLocation = foldername;
 
 						}
 						else
@@ -245,7 +245,7 @@ namespace XmlToDatabaseConverter
                 Console.WriteLine("Beginning Version generation");
 				versionGenerator.generateVersion(globalvariables.g_version, es,(globalvariables.g_CurPlatform.ToLower() == "ps4"),
                     (globalvariables.g_CurPlatform.ToLower() == "xboxone"), (globalvariables.g_CurPlatform.ToLower() == "x64"),
-                    globalvariables.g_CurProject + "_" + args[Array.IndexOf(args, "-format") + 1] + "versionmaster", globalvariables.g_CurPlatform);
+                    globalvariables.g_CurProject + "_" + (args.Contains("-format") ? args[Array.IndexOf(args, "-format") + 1] : "") + "versionmaster", globalvariables.g_CurPlatform);
                 Console.WriteLine("Version generation complete");
 			}
 			catch (Exception e)

@@ -49,7 +49,7 @@ namespace XmlToDatabaseConverter
 			// The junction name is the lower-cased file name without ".xml". The skip check in
 			// Program compares against this same form. For example, "Vinewood.xml" becomes
 			// "vinewood".
-			string junctionName = new FileInfo(filename).Name.Replace(".xml", "").ToLower();
+			string junctionName = new FileInfo(filename).Name.ToLower().Replace(".xml", "");
 			j.name = junctionName;
 			// The position defaults to 0,0,0, so a missing or unparsable coordinate posts as zero.
 			j.x = 0;
@@ -133,7 +133,7 @@ namespace XmlToDatabaseConverter
 						if (counterItemChild.InnerText == "CPU") timingType = "CPU";
 						if (counterItemChild.InnerText == "GPU") timingType = "GPU";
 
-						if (counterItemChild.Attributes["content"] != null && counterItemChild.Attributes["content"].ToString() != "float_array")
+						if (counterItemChild.Attributes["content"] != null && counterItemChild.Attributes["content"].Value != "float_array")
 						{
 							// Timings are newline-separated. Lines that do not parse as floats,
 							// such as blank lines, are skipped silently.
