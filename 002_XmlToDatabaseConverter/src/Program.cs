@@ -227,7 +227,7 @@ namespace XmlToDatabaseConverter
 								globalvariables.g_graphicsMode, XmlParser.getGraphicsMode(filename), shortFilename.ToLower());
 							Environment.Exit(1);
 						}
-                        string fullURL = XmlParser.parseXml(filename, bFile);
+                        XmlParser.parseXml(filename, bFile);
 					}
 					if (buildFolder == "")
 					{
@@ -414,8 +414,8 @@ namespace XmlToDatabaseConverter
         private static void drawProgressBar(int curElement, int maxCount)
         {
             int increments = 50;
-            double percent = ((double)curElement / (double)maxCount) * 100;
-            double progressValue = ((double)increments / 100.0) * percent;
+            double percent = ((double)curElement / maxCount) * 100;
+            double progressValue = (increments / 100.0) * percent;
 
             string progressBar = "|";
             progressBar = progressBar.PadRight((int)progressValue + 1, '=');

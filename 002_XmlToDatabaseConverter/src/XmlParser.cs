@@ -41,9 +41,7 @@ namespace XmlToDatabaseConverter
 				return "";
 			}
 			String fullURL = "";
-			string timestamp;
-			var timeNow = DateTime.UtcNow;
-			timestamp = timeNow.ToString("o");
+			string timestamp = DateTime.UtcNow.ToString("o");
 			var j = new FramerateData();
 
 			// The junction name is the lower-cased file name without ".xml". The skip check in
@@ -79,33 +77,33 @@ namespace XmlToDatabaseConverter
 				{
 					try
 					{
-						j.x = float.Parse(posNode.Attributes["x"].Value.ToString());
+						j.x = float.Parse(posNode.Attributes["x"].Value);
 					}
 					catch (Exception)
 					{
-						Console.WriteLine("[ERROR] Could not parse number {0}", posNode.Attributes["x"].Value.ToString());
+						Console.WriteLine("[ERROR] Could not parse number {0}", posNode.Attributes["x"].Value);
 					}
 				}
 				if (posNode.Attributes["y"] != null)
 				{
 					try
 					{
-						j.y = float.Parse(posNode.Attributes["y"].Value.ToString());
+						j.y = float.Parse(posNode.Attributes["y"].Value);
 					}
 					catch (Exception)
 					{
-						Console.WriteLine("[ERROR] Could not parse number {0}", posNode.Attributes["y"].Value.ToString());
+						Console.WriteLine("[ERROR] Could not parse number {0}", posNode.Attributes["y"].Value);
 					}
 				}
 				if (posNode.Attributes["z"] != null)
 				{
 					try 
 					{
-						j.z = float.Parse(posNode.Attributes["z"].Value.ToString());
+						j.z = float.Parse(posNode.Attributes["z"].Value);
 					}
 					catch (Exception)
 					{
-						Console.WriteLine("[ERROR] Could not parse number {0}", posNode.Attributes["z"].Value.ToString());
+						Console.WriteLine("[ERROR] Could not parse number {0}", posNode.Attributes["z"].Value);
 					}
 				}
 			}
