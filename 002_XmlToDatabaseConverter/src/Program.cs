@@ -195,24 +195,24 @@ namespace XmlToDatabaseConverter
 
 
 			// Read existing files
-			List<string> exisitingPostFiles = GetExistingUploadData(es, globalvariables.g_version, globalvariables.g_graphicsMode);
+			List<string> existingPostFiles = GetExistingUploadData(es, globalvariables.g_version, globalvariables.g_graphicsMode);
 
 			foreach (string filename in Directory.GetFiles(globalvariables.g_localDataLocation, "*.xml"))
             {
                 try
                 {
 					// Explicit check of our expected platform
-					if (!exisitingPostFiles.Any() && String.IsNullOrWhiteSpace(globalvariables.g_CurPlatform))
+					if (!existingPostFiles.Any() && String.IsNullOrWhiteSpace(globalvariables.g_CurPlatform))
 					{
 						XmlParser.SetPlatform(filename);
-						exisitingPostFiles = GetExistingUploadData(es, globalvariables.g_version, globalvariables.g_graphicsMode);
+						existingPostFiles = GetExistingUploadData(es, globalvariables.g_version, globalvariables.g_graphicsMode);
 					}
 
 					currentElement++;
                     drawProgressBar(currentElement, totalFileCount);
 
 					String shortFilename = Path.GetFileNameWithoutExtension(filename);
-					if (exisitingPostFiles.Contains(shortFilename.ToLower()))
+					if (existingPostFiles.Contains(shortFilename.ToLower()))
 					{
 						Console.WriteLine("\r\nData exists for {0} skipping", shortFilename.ToLower());
 						continue;
@@ -444,10 +444,10 @@ namespace XmlToDatabaseConverter
 				"}" +
 				"}";
 
-			var t = es.queryDatabase(query);
-			if (!String.IsNullOrWhiteSpace(t))
+			var reply = es.queryDatabase(query);
+			if (!String.IsNullOrWhiteSpace(reply))
 			{
-				existingFileNames = JSONConverter.GetJunctionsFromData(t);
+				existingFileNames = JSONConverter.GetJunctionsFromData(reply);
 			}
 
 			return existingFileNames;

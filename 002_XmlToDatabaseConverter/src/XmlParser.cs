@@ -40,7 +40,7 @@ namespace XmlToDatabaseConverter
 			{
 				return "";
 			}
-			String fullURL = "";
+			String versionFolder = "";
 			string timestamp = DateTime.UtcNow.ToString("o");
 			var j = new FramerateData();
 
@@ -118,7 +118,7 @@ namespace XmlToDatabaseConverter
 				XmlNodeList counterItemNodes = doc.GetElementsByTagName("msPFCounterResults")[0].SelectNodes("./Item");
 
 				var cpuTimings = new List<float>();
-				var gpuTImings = new List<float>();
+				var gpuTimings = new List<float>();
 
 				foreach (XmlNode counterItem in counterItemNodes)
 				{
@@ -137,16 +137,16 @@ namespace XmlToDatabaseConverter
 							// such as blank lines, are skipped silently.
 							foreach (string timingsString in counterItemChild.InnerText.Split('\n'))
 							{
-								float timeInt = 0;
-								if (float.TryParse(timingsString, out timeInt))
+								float timing = 0;
+								if (float.TryParse(timingsString, out timing))
 								{
 									if (timingType == "CPU")
 									{
-										cpuTimings.Add(timeInt);
+										cpuTimings.Add(timing);
 									}
 									else if (timingType == "GPU")
 									{
-										gpuTImings.Add(timeInt);
+										gpuTimings.Add(timing);
 									}
 								}
 							}
@@ -154,7 +154,7 @@ namespace XmlToDatabaseConverter
 					}
 				}
 				j.cpuIndividualTimings = cpuTimings;
-				j.gpuIndividualTimings = gpuTImings;
+				j.gpuIndividualTimings = gpuTimings;
 			}
 			else
 			{
@@ -187,9 +187,8 @@ namespace XmlToDatabaseConverter
 			j.platform = globalvariables.g_CurPlatform;
 			j.branch = globalvariables.g_CurBranch;
 
-			// The returned value is only the version folder name, such as "v123". It is not a full
-			// address.
-			fullURL = "v" + j.version;
+			// The returned value is the version folder name, such as "v123".
+			versionFolder = "v" + j.version;
 
 			// Only Items whose type is rockyTimingResult are read. A missing child node throws and
 			// aborts the whole file, not just that Item.
@@ -222,20 +221,20 @@ namespace XmlToDatabaseConverter
 			j.timestamp = timestamp;
 
 			ElasticSearchDatabase es = new ElasticSearchDatabase();
-			string advision = "";
+			string response = "";
             // The target index is taken from the -format argument. If the database type was never
             // set, this index is empty.
             globalvariables.g_databaseIndex = globalvariables.g_databaseType;
-			advision = es.postPage(globalvariables.g_serverHost + globalvariables.g_databaseIndex + "/_doc",
+			response = es.postPage(globalvariables.g_serverHost + globalvariables.g_databaseIndex + "/_doc",
 				JSONConverter.ToJson(j));
 			// Only responses that report a "failed:N" count are printed. Other responses are
 			// discarded.
-			if (Regex.Match(advision, @"failed:\d+").Success)
+			if (Regex.Match(response, @"failed:\d+").Success)
 			{
-				Console.WriteLine(advision);
+				Console.WriteLine(response);
 			}
 
-			return fullURL;
+			return versionFolder;
 		}
 
 		/// <summary>
@@ -248,7 +247,7 @@ namespace XmlToDatabaseConverter
 			// get the bugets
 			var bdat = new BudgetData();
 
-			string r = "";
+			string response = "";
 
 			// If we've actually got a budget file run this chunk
 			if (File.Exists(filename))
@@ -312,9 +311,9 @@ namespace XmlToDatabaseConverter
 				string json = JSONConverter.ToJson(bdat);
 				// Budgets go to an index named "budgetdata" plus the version, so each version gets
 				// its own budget index.
-				r = es.postPage(globalvariables.g_serverHost + "budgetdata" + globalvariables.g_version + "/budgetdata", json);
+				response = es.postPage(globalvariables.g_serverHost + "budgetdata" + globalvariables.g_version + "/budgetdata", json);
 			}
-			return r;
+			return response;
 		}
 
 		/// <summary>
