@@ -464,7 +464,7 @@ namespace ElasticSearchPopulator
 			string mapPath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "_mappingResults.txt");
 			using (StreamWriter outFile = new StreamWriter(mapPath))
 			{
-				outFile.Write(JavaHelper.ConvertRawToReadable(value));
+				outFile.Write(JsonHelper.ConvertRawToReadable(value));
 			}
 
 			//Done for visual confirmation
@@ -516,7 +516,7 @@ namespace ElasticSearchPopulator
 			string mapPath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "_mappingResults.txt");
 			using (StreamWriter outFile = new StreamWriter(mapPath))
 			{
-				outFile.Write(JavaHelper.ConvertRawToReadable(value));
+				outFile.Write(JsonHelper.ConvertRawToReadable(value));
 			}
 
 			//Done for visual confirmation
@@ -552,7 +552,7 @@ namespace ElasticSearchPopulator
 			string mapPath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "_mappingResults.txt");
 			using (StreamWriter outFile = new StreamWriter(mapPath))
 			{
-				outFile.Write(JavaHelper.ConvertRawToReadable(value));
+				outFile.Write(JsonHelper.ConvertRawToReadable(value));
 			}
 
 			//Done for visual confirmation
@@ -699,8 +699,7 @@ namespace ElasticSearchPopulator
 									}
 
 									//File is ready to input into database. POST Request
-									string webResult = "";
-									webResult = es.postPage(globalvariables.g_serverHost + globalvariables.g_databaseIndex + "/" + globalvariables.g_databaseType, JSONConverter.ToJson(input));
+									string webResult = es.postPage(globalvariables.g_serverHost + globalvariables.g_databaseIndex + "/" + globalvariables.g_databaseType, JSONConverter.ToJson(input));
 									// An empty reply ends the loop over this platform's result
 									// files only. The next platform and the next version folder
 									// are still processed.
@@ -851,10 +850,9 @@ namespace ElasticSearchPopulator
 									}
 
 									//File is ready to input into database. POST Request
-									string webResult = "";
 									// Same stop rule as the framerate upload: an empty reply ends
 									// this platform's file loop.
-									webResult = es.postPage(globalvariables.g_serverHost + globalvariables.g_databaseIndex + "/" + globalvariables.g_databaseType, JSONConverter.ToJson(input));
+									string webResult = es.postPage(globalvariables.g_serverHost + globalvariables.g_databaseIndex + "/" + globalvariables.g_databaseType, JSONConverter.ToJson(input));
 									if (webResult != "")
 									{
 										Console.WriteLine(webResult);
@@ -1063,12 +1061,11 @@ namespace ElasticSearchPopulator
 				}
 
 				//Before we reindex we do an actuall search
-				string res = "";
 				// _reindexquery.txt holds the query body without its outer braces. It is wrapped
 				// here to make a search request, and the same unwrapped text is put into the
 				// template's [QUERY] slot below.
-				res = "{" + query + "}";
-				Match m2 = Regex.Match(es.queryDatabase(res).Replace('\n', ' '), @"""hits"" : (\[.*\])");
+				string searchQuery = "{" + query + "}";
+				Match m2 = Regex.Match(es.queryDatabase(searchQuery).Replace('\n', ' '), @"""hits"" : (\[.*\])");
 				if (m2.Success)
 				{
 					if (globalvariables.isDebug)

@@ -3,7 +3,7 @@ using Newtonsoft.Json.Linq;
 
 namespace ElasticSearchPopulator
 {
-	public static class JavaHelper
+	public static class JsonHelper
 	{
 		/// <summary>
 		/// Indents raw JSON so a person can read it.
