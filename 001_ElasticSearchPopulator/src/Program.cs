@@ -1000,11 +1000,11 @@ namespace ElasticSearchPopulator
 				}
 
 				//Before we delete we do an actuall search
-				Match m2 = Regex.Match(es.queryDatabase(query).Replace('\n', ' '), @"""hits"" : (\[.*\])");
-				if (m2.Success)
+				Match hitsMatch = Regex.Match(es.queryDatabase(query).Replace('\n', ' '), @"""hits"" : (\[.*\])");
+				if (hitsMatch.Success)
 				{
 					//Convert the values of hits to list
-					List<queryResult> hits = JSONConverter.FromJsonToQueryResultList(m2.Groups[1].Value);
+					List<queryResult> hits = JSONConverter.FromJsonToQueryResultList(hitsMatch.Groups[1].Value);
 					// Nothing is written or asked when the search matches no documents.
 					if (hits.Count >= 1)
 					{
@@ -1012,7 +1012,7 @@ namespace ElasticSearchPopulator
 						string writehits = Path.Combine(dir, "_deletequeryResults.txt");
 						using (StreamWriter outfile = new StreamWriter(writehits))
 						{
-							outfile.Write(m2.Groups[1].Value);
+							outfile.Write(hitsMatch.Groups[1].Value);
 							Console.WriteLine("Query Results written to {0}", writehits);
 						}
 
@@ -1065,15 +1065,15 @@ namespace ElasticSearchPopulator
 				// here to make a search request, and the same unwrapped text is put into the
 				// template's [QUERY] slot below.
 				string searchQuery = "{" + query + "}";
-				Match m2 = Regex.Match(es.queryDatabase(searchQuery).Replace('\n', ' '), @"""hits"" : (\[.*\])");
-				if (m2.Success)
+				Match hitsMatch = Regex.Match(es.queryDatabase(searchQuery).Replace('\n', ' '), @"""hits"" : (\[.*\])");
+				if (hitsMatch.Success)
 				{
 					if (globalvariables.isDebug)
 					{
-						Console.WriteLine("[DEBUG] Size of query results {0}", m2.Groups[1].Value.Length);
+						Console.WriteLine("[DEBUG] Size of query results {0}", hitsMatch.Groups[1].Value.Length);
 					}
 					//Convert the values of hits to list
-					List<queryResult> hits = JSONConverter.FromJsonToQueryResultList(m2.Groups[1].Value);
+					List<queryResult> hits = JSONConverter.FromJsonToQueryResultList(hitsMatch.Groups[1].Value);
 					// The template and the prompts are reached only when the search returns at
 					// least one hit.
 					if (hits.Count >= 1)
@@ -1082,7 +1082,7 @@ namespace ElasticSearchPopulator
 						string writehits = Path.Combine(dir, "_reindexqueryResults.txt");
 						using (StreamWriter outfile = new StreamWriter(writehits))
 						{
-							outfile.Write(m2.Groups[1].Value);
+							outfile.Write(hitsMatch.Groups[1].Value);
 							Console.WriteLine("Query Results written to {0}", writehits);
 						}
 
