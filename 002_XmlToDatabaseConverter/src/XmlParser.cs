@@ -221,11 +221,10 @@ namespace XmlToDatabaseConverter
 			j.timestamp = timestamp;
 
 			ElasticSearchDatabase es = new ElasticSearchDatabase();
-			string response = "";
             // The target index is taken from the -format argument. If the database type was never
             // set, this index is empty.
             globalvariables.g_databaseIndex = globalvariables.g_databaseType;
-			response = es.postPage(globalvariables.g_serverHost + globalvariables.g_databaseIndex + "/_doc",
+			string response = es.postPage(globalvariables.g_serverHost + globalvariables.g_databaseIndex + "/_doc",
 				JSONConverter.ToJson(j));
 			// Only responses that report a "failed:N" count are printed. Other responses are
 			// discarded.
